@@ -1,0 +1,6 @@
+public enum AdType
+{
+    BetweenLevels,
+    Hint,
+    Life
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public enum CellType
+{
+    Standart,
+    Disabled,
+    Diagonal
+}

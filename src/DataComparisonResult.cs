@@ -1,0 +1,7 @@
+public enum DataComparisonResult
+{
+    Identical,
+    LocalBetter,
+    CloudBetter,
+    ResultBetter
+}

@@ -1,0 +1,8 @@
+public enum ModalWindowType
+{
+    OneButton,
+    TwoButtons,
+    TwoTextButtons,
+    ThreeTextButtons,
+    NoLives
+}

@@ -1,0 +1,7 @@
+public enum Stars {
+    NotPassed,
+    Zero,
+    One,
+    Two,
+    Three
+}
