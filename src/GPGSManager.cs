@@ -137,7 +137,7 @@ public class GPGSManager : Singleton<GPGSManager> {
 
         if (Working)
         {
-            PlayGamesPlatform.Instance.ShowLeaderboardUI("LEADERBOARD_ID_PLACEHOLDER");
+            PlayGamesPlatform.Instance.ShowLeaderboardUI(GPGSIds.leaderboard_invertibles);
         }
         else
         {

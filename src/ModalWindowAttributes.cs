@@ -85,7 +85,7 @@ public class TextActionPair
     public readonly UnityAction action;
     #endregion
 
-    public TextActionPair(string text, UnityAction action)
+    public TextActionPair(string text, UnityAction action = null)
     {
         this.text = text;
         this.action = action;
