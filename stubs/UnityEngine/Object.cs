@@ -12,8 +12,17 @@ namespace UnityEngine
 {
     public class Object
     {
-        public string name;
+        string objectName;
         internal bool destroyed;
+
+        /// <summary>
+        /// A component goes by the name of its GameObject.
+        /// </summary>
+        public string name
+        {
+            get { return this is Component component ? component.gameObject.name : objectName; }
+            set { objectName = value; }
+        }
 
         public static implicit operator bool(Object o)
         {
