@@ -111,10 +111,14 @@ sealed class TestGame : IDisposable
         get { return (GameState)typeof(GameStateController).GetField("gameState", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(GameStateController.Instance); }
     }
 
+    /// <summary>
+    /// An exception the engine caught in the game's code fails the test too.
+    /// </summary>
     public void Dispose()
     {
         EngineLoop.Clear();
         Console.SetOut(console);
         Directory.Delete(saves, true);
+        Assert.DoesNotContain("[error]", Output);
     }
 }
