@@ -159,10 +159,10 @@ public class Player
             text.AppendLine("levels menu [closeLevels]:");
             foreach (Transform group in levels.groups)
             {
-                var image = group.GetComponent<Image>();
-                if (group.GetComponent<LevelsMenuCell>() == null && group.GetComponent<Button>() == null)
+                // The free mode button stands among the category groups.
+                if (group.GetComponent<Button>() == null)
                 {
-                    text.Append("  " + Hex(image.color) + ":");
+                    text.Append("  " + Hex(group.GetComponent<Image>().color) + ":");
                     foreach (Transform item in group)
                     {
                         var cell = item.GetComponent<LevelsMenuCell>();

@@ -148,6 +148,19 @@ public class RuleTests
     }
 
     [Fact]
+    public void PaidPlayersGetTheHintWithoutAnAd()
+    {
+        using var game = new TestGame();
+        UnityEngine.Purchasing.StandInStore.Approve("premium");
+        game.CloseWindows();
+        Assert.False(LevelManager.Instance.AlreadyHintedLevel());
+        AdsManager.Instance.ShowAdForAHint();
+        game.Wait(2f);
+        Assert.True(LevelManager.Instance.AlreadyHintedLevel());
+        Assert.DoesNotContain("[ad]", game.Output);
+    }
+
+    [Fact]
     public void GeneratedFreeLevelsKeepTheirCountsAndNeverMoveOnADisabledCell()
     {
         using var game = new TestGame();
