@@ -25,7 +25,7 @@ public class AdsManager : Singleton<AdsManager>
     /// </summary>
     public bool ShowAd(AdType type)
     {
-        if (GameStateController.Instance.GetPaid() || !IsReady(type))
+        if (NoAdFor(type))
         {
             return false;
         }
@@ -53,7 +53,7 @@ public class AdsManager : Singleton<AdsManager>
     /// </summary>
     void ShowOrSkip(AdType type, UnityAction reward)
     {
-        if (GameStateController.Instance.GetPaid() || !IsReady(type))
+        if (NoAdFor(type))
         {
             reward();
         }
@@ -79,6 +79,11 @@ public class AdsManager : Singleton<AdsManager>
                 }
             }
         });
+    }
+
+    bool NoAdFor(AdType type)
+    {
+        return GameStateController.Instance.GetPaid() || !IsReady(type);
     }
 
     string Placement(AdType type)
