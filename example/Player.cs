@@ -96,8 +96,8 @@ public class Player
     }
 
     /// <summary>
-    /// What the player sees: the grid (top row first), the level, moves and lives, the open window,
-    /// the results screen and the levels menu.
+    /// What the player sees: the grid (top row first), the level, moves and lives, the tutorial prompt,
+    /// the open window, the results screen and the levels menu.
     /// </summary>
     public string Show()
     {
@@ -118,6 +118,12 @@ public class Player
             text.AppendLine();
         }
         text.AppendLine("  " + string.Concat(Enumerable.Range(0, sizeX).Select(x => x % 10)) + "   (O lit, . unlit; diagonal X x; disabled # -)");
+
+        Prompt prompt = TutorialManager.Instance.prompt;
+        if (prompt.gameObject.activeSelf)
+        {
+            text.AppendLine($"prompt: tap ({Math.Round(prompt.transform.position.x)}, {Math.Round(prompt.transform.position.y)})");
+        }
 
         ModalWindowController window = ModalWindowController.Instance;
         if (window.showingWindow)

@@ -25,7 +25,7 @@ public class AdsManager : Singleton<AdsManager>
     /// </summary>
     public bool ShowAd(AdType type)
     {
-        if (NoAdFor(type))
+        if (GameStateController.Instance.GetPaid() || !IsReady(type))
         {
             return false;
         }
@@ -49,15 +49,16 @@ public class AdsManager : Singleton<AdsManager>
     }
 
     /// <summary>
-    /// Paid players, and anyone when no ad is ready, get the reward without one.
+    /// Paid players get the reward without an ad; others only after one, and nothing when no ad is
+    /// ready.
     /// </summary>
     void ShowOrSkip(AdType type, UnityAction reward)
     {
-        if (NoAdFor(type))
+        if (GameStateController.Instance.GetPaid())
         {
             reward();
         }
-        else
+        else if (IsReady(type))
         {
             Show(type, reward);
         }
@@ -79,11 +80,6 @@ public class AdsManager : Singleton<AdsManager>
                 }
             }
         });
-    }
-
-    bool NoAdFor(AdType type)
-    {
-        return GameStateController.Instance.GetPaid() || !IsReady(type);
     }
 
     string Placement(AdType type)

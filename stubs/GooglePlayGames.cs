@@ -144,7 +144,6 @@ namespace GooglePlayGames.BasicApi
     // Declarations only, for the plugin fragments in src/ that nothing calls.
     public enum CommonStatusCodes
     {
-        Success = 0
     }
 
     public class PlayerStats
@@ -186,9 +185,6 @@ namespace GooglePlayGames.BasicApi.SavedGame
     public enum SavedGameRequestStatus
     {
         Success = 1,
-        TimeoutError = -1,
-        InternalError = -2,
-        AuthenticationError = -3,
         BadInputError = -4
     }
 

@@ -8,29 +8,21 @@ namespace UnityEngine.Purchasing
 {
     public enum ProductType
     {
-        Consumable,
-        NonConsumable,
-        Subscription
+        NonConsumable
     }
 
     public enum PurchaseProcessingResult
     {
-        Complete,
-        Pending
+        Complete
     }
 
     public enum PurchaseFailureReason
     {
-        PurchasingUnavailable,
-        PaymentDeclined,
-        Unknown
+        PaymentDeclined
     }
 
     public enum InitializationFailureReason
     {
-        PurchasingUnavailable,
-        NoProductsAvailable,
-        AppNotKnown
     }
 
     public interface IPurchasingModule
@@ -56,7 +48,7 @@ namespace UnityEngine.Purchasing
 
         public ConfigurationBuilder AddProduct(string id, ProductType type)
         {
-            products.Add(new Product { definition = new ProductDefinition { id = id, type = type }, availableToPurchase = true });
+            products.Add(new Product { definition = new ProductDefinition { id = id }, availableToPurchase = true });
             return this;
         }
     }
@@ -64,7 +56,6 @@ namespace UnityEngine.Purchasing
     public class ProductDefinition
     {
         public string id;
-        public ProductType type;
     }
 
     public class Product
@@ -141,7 +132,7 @@ namespace UnityEngine.Purchasing
         /// <summary>
         /// For tests only: the store approves a purchase of the product.
         /// </summary>
-        public static void Approve(string productId)
+        internal static void Approve(string productId)
         {
             current.listener.ProcessPurchase(new PurchaseEventArgs { purchasedProduct = current.products.WithID(productId) });
         }

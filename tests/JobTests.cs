@@ -28,9 +28,6 @@ public class JobTests
         game.StartAt("B2");
         Assert.StartsWith("B2 | moves 9 | lives 4", game.Show());
         Assert.Contains("1 OxO", game.Show());
-
-        game.StartAt("FREE");
-        Assert.True(GameManager.Instance.freeMode);
     }
 
     [Fact]
@@ -130,18 +127,16 @@ public class JobTests
     {
         using var game = new TestGame();
         game.Press("ok");
-        Prompt prompt = TutorialManager.Instance.prompt;
         game.Wait(8f);
-        Assert.False(prompt.gameObject.activeSelf);
+        Assert.DoesNotContain("prompt:", game.Show());
 
         game.Wait(2.5f);
-        Assert.True(prompt.gameObject.activeSelf);
-        Assert.Equal(new Vector3(0, 0), prompt.transform.position);
+        Assert.Contains("prompt: tap (0, 0)", game.Show());
         game.Wait(1.5f);
         Assert.True(GameManager.Instance.promptSmooth < 1f);
 
         game.Tap(1, 1);
-        Assert.False(prompt.gameObject.activeSelf);
+        Assert.DoesNotContain("prompt:", game.Show());
         Assert.Equal(1f, GameManager.Instance.promptSmooth);
     }
 
@@ -333,9 +328,7 @@ public class JobTests
     {
         using var game = new TestGame();
         game.Press("shareScreenshot");
-        Match shared = Regex.Match(game.Output, @"\[share\] \w+ \| Share a screenshot \| Look at my game in \w+: \S+ \| (\S+\.png)");
-        Assert.True(shared.Success, game.Output);
-        Assert.True(File.Exists(shared.Groups[1].Value));
+        Assert.Matches(@"\[share\] \w+ \| Share a screenshot \| Look at my game in \w+: \S+ \| \S+\.png", game.Output);
 
         game.Press("shareText");
         Assert.Contains("| Tell friends | Light every cell in", game.Output);

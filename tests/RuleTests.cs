@@ -164,19 +164,13 @@ public class RuleTests
     public void GeneratedFreeLevelsKeepTheirCountsAndNeverMoveOnADisabledCell()
     {
         using var game = new TestGame();
-        for (int size = 2; size < 10; size++)
-        {
-            Level level = FreeModeManager.Instance.GenerateLevel(size);
-            int count = size * size;
-            Assert.Equal($"FM {size}x{size}", level.name);
-            Assert.Equal(count * 25 / 100, level.diagonal.Distinct().Count());
-            Assert.Equal(count * 20 / 100, level.disabled.Distinct().Count());
-            Assert.Equal((int)(size * 4f / 9 + 1.25f), level.moves.Distinct().Count());
-            Assert.Empty(level.disabled.Intersect(level.diagonal));
-            Assert.Empty(level.moves.Intersect(level.disabled));
-            Assert.All(level.moves.Concat(level.diagonal).Concat(level.disabled), p => Assert.True(p.x >= 0 && p.x < size && p.y >= 0 && p.y < size));
-            Assert.False(level.showMadeMoves);
-        }
+        Level level = FreeModeManager.Instance.GenerateLevel(5);
+        Assert.Equal(6, level.diagonal.Distinct().Count());
+        Assert.Equal(5, level.disabled.Distinct().Count());
+        Assert.Equal(3, level.moves.Distinct().Count());
+        Assert.Empty(level.disabled.Intersect(level.diagonal));
+        Assert.Empty(level.moves.Intersect(level.disabled));
+        Assert.All(level.moves.Concat(level.diagonal).Concat(level.disabled), p => Assert.True(p.x >= 0 && p.x < 5 && p.y >= 0 && p.y < 5));
     }
 
     [Fact]

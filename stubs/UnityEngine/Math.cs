@@ -20,11 +20,6 @@ namespace UnityEngine
             get { return new Vector2(0, 0); }
         }
 
-        public static Vector2 one
-        {
-            get { return new Vector2(1, 1); }
-        }
-
         public static implicit operator Vector2(Vector3 v)
         {
             return new Vector2(v.x, v.y);
@@ -58,11 +53,6 @@ namespace UnityEngine
         {
             t = Mathf.Clamp01(t);
             return new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t);
-        }
-
-        public static Vector3 operator *(Vector3 v, float d)
-        {
-            return new Vector3(v.x * d, v.y * d, v.z * d);
         }
     }
 
@@ -105,11 +95,6 @@ namespace UnityEngine
         public override int GetHashCode()
         {
             return HashCode.Combine(x, y);
-        }
-
-        public override string ToString()
-        {
-            return $"({x}, {y})";
         }
     }
 
@@ -235,7 +220,7 @@ namespace UnityEngine
             return MathF.Sin(f);
         }
 
-        public static float Clamp01(float value)
+        internal static float Clamp01(float value)
         {
             return Math.Clamp(value, 0f, 1f);
         }

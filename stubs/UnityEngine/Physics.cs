@@ -13,13 +13,11 @@ namespace UnityEngine
 
     public class BoxCollider2D : Collider2D
     {
-        public Vector2 size = Vector2.one;
-
         internal bool Contains(Vector2 point)
         {
             Vector3 center = transform.position;
-            float halfWidth = Math.Abs(size.x * transform.localScale.x) / 2f;
-            float halfHeight = Math.Abs(size.y * transform.localScale.y) / 2f;
+            float halfWidth = Math.Abs(transform.localScale.x) / 2f;
+            float halfHeight = Math.Abs(transform.localScale.y) / 2f;
             return Math.Abs(point.x - center.x) <= halfWidth && Math.Abs(point.y - center.y) <= halfHeight;
         }
     }
@@ -66,11 +64,7 @@ namespace UnityEngine
 
     public enum TouchPhase
     {
-        Began,
-        Moved,
-        Stationary,
-        Ended,
-        Canceled
+        Began
     }
 
     public struct Touch
