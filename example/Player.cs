@@ -201,7 +201,10 @@ public class Player
         return "#" + string.Concat(new[] { color.r, color.g, color.b }.Select(c => ((int)Math.Round(c * 255)).ToString("x2")));
     }
 
-    static Dictionary<Vector2Int, Cell> Cells()
+    /// <summary>
+    /// The cells of the round by where they stand.
+    /// </summary>
+    public static Dictionary<Vector2Int, Cell> Cells()
     {
         var cells = new Dictionary<Vector2Int, Cell>();
         foreach (Transform child in GameManager.Instance.cellContainer)

@@ -96,14 +96,7 @@ sealed class TestGame : IDisposable
 
     public static Cell CellAt(int x, int y)
     {
-        foreach (Transform child in GameManager.Instance.cellContainer)
-        {
-            if (child.gameObject.activeSelf && child.position.x == x && child.position.y == y)
-            {
-                return child.GetComponent<Cell>();
-            }
-        }
-        return null;
+        return Player.Cells()[new Vector2Int(x, y)];
     }
 
     public static GameState State

@@ -100,7 +100,6 @@ namespace UnityEngine
             {
                 gameObject.DestroyTree();
                 gameObject.transform.SetParent(null);
-                EngineLoop.objects.Remove(gameObject);
             }
             else if (obj is Component component)
             {
