@@ -80,11 +80,11 @@ public class ColorController : Singleton<ColorController> {
         }
         foreach (Text text in invertedTexts)
         {
-            text.color = GameManager.Instance.colorNotActivated;
+            text.color = GameManager.Instance.colorBackground;
         }
         foreach (Text text in middleTexts)
         {
-            text.color = GameManager.Instance.colorActivated;
+            text.color = GameManager.Instance.colorNotActivated;
         }
     }
 	

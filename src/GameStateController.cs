@@ -349,7 +349,7 @@ public class GameStateController : Singleton<GameStateController>
                 gameState.lifesWereTakenAt.Clear ();
             } else
             {
-                gameState.lifesWereTakenAt.RemoveRange (0, -realDelta - 1);
+                gameState.lifesWereTakenAt.RemoveRange (0, -realDelta);
             }
             changed = true;
         }

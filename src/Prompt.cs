@@ -15,10 +15,8 @@ public class Prompt : MonoBehaviour
 
     public void SetOutline(bool cellActivated)
     {
-        // The flag is applied with inverted logic: notActivated is shown when the cell is
-        // activated.
-        notActivated.SetActive(cellActivated);
-        activated.SetActive(!cellActivated);
+        notActivated.SetActive(!cellActivated);
+        activated.SetActive(cellActivated);
 
         click.color = Color.Lerp(GameManager.Instance.colorNotActivated, GameManager.Instance.colorActivated, 0.5f);
         // sharedMaterial changes the material for every renderer that uses it, not just this

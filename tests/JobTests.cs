@@ -132,6 +132,7 @@ public class JobTests
 
         game.Wait(2.5f);
         Assert.Contains("prompt: tap (0, 0)", game.Show());
+        Assert.Equal(GameManager.Instance.GetCellState(0, 0), TutorialManager.Instance.prompt.activated.activeSelf);
         game.Wait(1.5f);
         Assert.True(GameManager.Instance.promptSmooth < 1f);
 
