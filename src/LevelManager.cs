@@ -301,46 +301,46 @@ public class LevelManager : Singleton<LevelManager>
 
         if (playedLevels.Count != 0)
         {
-            int levelCategories1 = 0;
-            int level = 0;
+            int lastCategory = 0;
+            int lastLevel = 0;
 
             // Выясняем ссылку на последний сыгранный уровень
             // Категория
-            for (int levelCategories2 = 0; levelCategories2 < levelCategories.Length; levelCategories2++)
+            for (int category = 0; category < levelCategories.Length; category++)
             {
-                for (int level2 = 0; level2 < levelCategories[levelCategories2].levels.Length; level2++)
+                for (int level = 0; level < levelCategories[category].levels.Length; level++)
                 {
                     // Finds the highest category with any played level. Example: if levels in
                     // categories 0 and 2 were played, this picks 2.
-                    if (playedLevels.Contains(levelCategories[levelCategories2].levels[level2].name) && levelCategories2 > levelCategories1)
+                    if (playedLevels.Contains(levelCategories[category].levels[level].name) && category > lastCategory)
                     {
-                        levelCategories1 = levelCategories2;
+                        lastCategory = category;
                     }
                 }
             }
 
             // Номер в пределах категории
-            for (int i = 0; i < levelCategories[levelCategories1].levels.Length; i++)
+            for (int i = 0; i < levelCategories[lastCategory].levels.Length; i++)
             {
                 // Takes the highest played index within that category only.
-                if (playedLevels.Contains(levelCategories[levelCategories1].levels[i].name) && i > level)
+                if (playedLevels.Contains(levelCategories[lastCategory].levels[i].name) && i > lastLevel)
                 {
-                    level = i;
+                    lastLevel = i;
                 }
             }
 
             // Выясняем ссылку на следующий уровень для последнего
-            Vector2Int current = new Vector2Int(levelCategories1, level);
+            Vector2Int current = new Vector2Int(lastCategory, lastLevel);
             Vector2Int next = GetNextLevelNumber(current);
 
             // Мы закончили игру!
             if (next == new Vector2Int(-1, -1))
             {
-                for (int levelCategories2 = 0; levelCategories2 < levelCategories.Length; levelCategories2++)
+                for (int category = 0; category < levelCategories.Length; category++)
                 {
-                    for (int levels2 = 0; levels2 < levelCategories[levelCategories2].levels.Length; levels2++)
+                    for (int level = 0; level < levelCategories[category].levels.Length; level++)
                     {
-                        result.Add(levelCategories[levelCategories2].levels[levels2].name);
+                        result.Add(levelCategories[category].levels[level].name);
                     }
                 }
                 result.Add("FREE");
@@ -348,19 +348,19 @@ public class LevelManager : Singleton<LevelManager>
             else
             {
                 // Выясняем, какие уровни сделать доступными
-                for (int levelCategories2 = 0; levelCategories2 < levelCategories.Length; levelCategories2++)
+                for (int category = 0; category < levelCategories.Length; category++)
                 {
-                    for (int level2 = 0; level2 < levelCategories[levelCategories2].levels.Length; level2++)
+                    for (int level = 0; level < levelCategories[category].levels.Length; level++)
                     {
                         // Example: next = (1,2) unlocks all of category 0 and levels 0–2 of
                         // category 1.
-                        if (next.x > levelCategories2)
+                        if (next.x > category)
                         {
-                            result.Add(levelCategories[levelCategories2].levels[level2].name);
+                            result.Add(levelCategories[category].levels[level].name);
                         }
-                        if (next.x == levelCategories2 && next.y >= level2)
+                        if (next.x == category && next.y >= level)
                         {
-                            result.Add(levelCategories[levelCategories2].levels[level2].name);
+                            result.Add(levelCategories[category].levels[level].name);
                         }
                     }
                 }
