@@ -271,7 +271,7 @@ public class GPGSManager : Singleton<GPGSManager> {
 	private void SaveGame(ISavedGameMetadata game, byte[] dataToSave){
 		ISavedGameClient savedGameClient = PlayGamesPlatform.Instance.SavedGame;
 		SavedGameMetadataUpdate updatedMetadata = new SavedGameMetadataUpdate.Builder().Build();
-		((PlayGamesPlatform)UnityEngine.Social.Active).SavedGame.CommitUpdate(game, updatedMetadata, dataToSave, OnSavedGameDataWritten);
+		savedGameClient.CommitUpdate(game, updatedMetadata, dataToSave, OnSavedGameDataWritten);
 	}
 
 	public void OnSavedGameDataWritten(SavedGameRequestStatus status, ISavedGameMetadata game) {

@@ -10,7 +10,7 @@ public class GameState
     /// </summary>
     public int lives = 6;
     /// <summary>
-    /// Times lives were spent, presumably used to refill them later.
+    /// Times lives were spent; each gives its life back once the restoring time has passed.
     /// </summary>
     public List<DateTime> lifesWereTakenAt = new List<DateTime>();
 

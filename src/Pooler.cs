@@ -38,14 +38,9 @@ public class Pooler : Singleton<Pooler>
         // Each pass creates one cell of every type, so pooledAmount 16 means 48 cells on start.
         for(int a=0; a<pooledAmount; a++)
         {
-            GameObject obj1 = Instantiate(standartCell, container);
-            pooledObjects[CellType.Standart].Add(obj1);
-
-            GameObject obj2 = Instantiate(diagonalCell, container);
-            pooledObjects[CellType.Diagonal].Add(obj2);
-
-            GameObject obj3 = Instantiate(disabledCell, container);
-            pooledObjects[CellType.Disabled].Add(obj3);
+            pooledObjects[CellType.Standart].Add(Instantiate(standartCell, container));
+            pooledObjects[CellType.Diagonal].Add(Instantiate(diagonalCell, container));
+            pooledObjects[CellType.Disabled].Add(Instantiate(disabledCell, container));
         }
     }
     #endregion

@@ -71,7 +71,7 @@ public class SharingManager : Singleton<SharingManager>
 
     public void ShareText()
     {
-        NativeShare nShare = new NativeShare().SetSubject("INVERTIBLES");
+        NativeShare nShare = new NativeShare().SetSubject(appName);
         nShare.SetTitle(Singleton<LocalizationManager>.Instance.GetString("sharetexttitle"));
 
         nShare.SetText(Singleton<LocalizationManager>.Instance.GetString("sharetexttext") + " " + appName + ": " + appLink);
