@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The rules and branches the jobs rest on, related cases grouped.
+/// The rules and branches the features rest on, related cases grouped.
 /// </summary>
 public class RuleTests
 {

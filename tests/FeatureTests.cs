@@ -7,9 +7,9 @@ using UnityEngine.Purchasing;
 using Xunit;
 
 /// <summary>
-/// One test for each job in shared/JOBS.md, played through the start's scene as a player would.
+/// One test for each feature the game offers, played through the start's scene as a player would.
 /// </summary>
-public class JobTests
+public class FeatureTests
 {
     static int Count(string text, string part)
     {
